@@ -53,5 +53,13 @@ public class StretchApplicationAutoMapperProfile : Profile
         CreateMap<StretchTemporaryDetailDto, CreateStretchDetailDto>()
             .ForMember(x => x.Data1, opts => opts.Ignore())
             .ForMember(x => x.Data2, opts => opts.Ignore());
+
+        CreateMap<Records.StretchTemporaryDetail, CreateUpdateStretchDetailDto>();
+
+        CreateMap<CreateUpdateStretchRecordDto, Records.StretchRecord>();
+
+        CreateMap<CreateUpdateStretchDetailDto, Records.StretchDetail>()
+          .ForMember(x => x.Data1, ops => ops.MapFrom((s, d) => s.Data1 == null ? null : jsonSerializer.Serialize(s.Data1)))
+          .ForMember(x => x.Data2, ops => ops.MapFrom((s, d) => s.Data2 == null ? null : jsonSerializer.Serialize(s.Data2)));
     }
 }

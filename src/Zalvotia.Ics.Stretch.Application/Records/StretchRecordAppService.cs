@@ -154,7 +154,7 @@ public class StretchRecordAppService(
     public virtual async Task<StretchRecordCountDto> GetCountAsync()
     {
         var today = DateTime.Today;
-        var monthFirstDay = today.AddDays(0 - today.Day);
+        var monthFirstDay = today.AddDays(1 - today.Day);
 
         var query = await repository.GetQueryableAsync();
         query = await SetBaseQueryAsync(query);

@@ -1,0 +1,3 @@
+namespace Zalvotia.Ics.Stretch.Records.Dtos;
+
+public class CreateStretchDetailDto : CreateUpdateStretchDetailDto;

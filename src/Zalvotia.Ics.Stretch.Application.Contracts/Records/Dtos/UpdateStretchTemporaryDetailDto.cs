@@ -1,0 +1,3 @@
+namespace Zalvotia.Ics.Stretch.Records.Dtos;
+
+public class UpdateStretchTemporaryDetailDto : CreateStretchTemporaryDetailDto;

@@ -1,0 +1,6 @@
+using Volo.Abp.Modularity;
+
+namespace Zalvotia.Ics.Stretch;
+
+[DependsOn(typeof(StretchDomainModule))]
+public class StretchDataUploadApplicationContractsModule : AbpModule;

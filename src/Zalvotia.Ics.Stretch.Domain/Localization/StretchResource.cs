@@ -1,0 +1,3 @@
+namespace Zalvotia.Ics.Stretch.Localization;
+
+public class StretchResource;
