@@ -17,7 +17,6 @@ using Zalvotia.Ics.Stretch;
 var builder = WebApplication.CreateBuilder(args);
 await builder.Services.AddApplicationAsync<StretchHttpApiHostModule>();
 
-// IStretchRecordAppService is served as StretchRecord.
 var appServices = builder.Services.Select(d => d.ServiceType)
     .Where(t => t.IsInterface && t != typeof(IApplicationService) && t.IsAssignableTo(typeof(IApplicationService)))
     .Distinct().ToDictionary(t => t.Name[1..^"AppService".Length], StringComparer.OrdinalIgnoreCase);

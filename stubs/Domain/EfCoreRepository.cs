@@ -52,7 +52,7 @@ public abstract class EfCoreRepository<TDbContext, TEntity, TKey>(TDbContext dbC
         SaveAsync(DbContext.Add(entity).Entity, new EntityCreatedEventData<TEntity>(entity));
 
     public virtual Task<TEntity> UpdateAsync(TEntity entity) =>
-        SaveAsync(DbContext.Update(entity).Entity, new EntityChangedEventData<TEntity>(entity));
+        SaveAsync(DbContext.Update(entity).Entity, new EntityUpdatedEventData<TEntity>(entity));
 
     public virtual async Task UpdateManyAsync(IEnumerable<TEntity> entities)
     {

@@ -7,3 +7,5 @@ public class EntityChangedEventData<TEntity>(TEntity entity)
 }
 
 public class EntityCreatedEventData<TEntity>(TEntity entity) : EntityChangedEventData<TEntity>(entity);
+
+public class EntityUpdatedEventData<TEntity>(TEntity entity) : EntityChangedEventData<TEntity>(entity);

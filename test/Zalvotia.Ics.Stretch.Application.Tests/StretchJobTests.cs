@@ -44,6 +44,8 @@ public sealed class StretchJobTests : IDisposable
         await Assert.ThrowsAsync<EntityNotFoundException>(() => Clients.GetAsync(client.Id));
         _app.Revoke("Stretch.StretchClient.Create");
         await Assert.ThrowsAsync<AbpAuthorizationException>(() => Clients.CreateAsync(new()));
+        _app.Revoke("Stretch.StretchClient");
+        await Assert.ThrowsAsync<AbpAuthorizationException>(() => Clients.GetListAsync(new()));
     }
 
     [Fact]
@@ -65,8 +67,7 @@ public sealed class StretchJobTests : IDisposable
         var client = await CreateClientAsync("D1");
         var old = await _app.UploadAsync(Detail("D1", Today.AddDays(-2), 100));
         var failed = await _app.UploadAsync(Detail("D2", Today, 120));
-        await Records.CloseAsync(failed.Id, true, null, "Li", Today, "slip", "re-tension", "passed");
-        Assert.Equal("re-tension", (await Records.GetAsync(failed.Id)).TreatmentMethod);
+        Assert.Equal("re-tension", (await Records.CloseAsync(failed.Id, true, null, "Li", Today, "slip", "re-tension", "passed")).TreatmentMethod);
         Assert.Equal([failed.Id, old.Id], await ListAsync(new()));
         Assert.Equal([null, "Rig D1"], (await Records.GetListAsync(new())).Items.Select(r => r.ClientName));
         Assert.Equal([old.Id], await ListAsync(new() { IsQualified = 1, IsClosed = 0, EndTime = Today, BridgeNo = "D1", ClientId = client.Id }));
@@ -90,6 +91,8 @@ public sealed class StretchJobTests : IDisposable
         await repository.UpdateAsync(entity);
         await Records.RefreshIsQualifiedAsync(record.Id);
         Assert.True((await Records.GetAsync(record.Id)).IsQualified);
+        _app.Revoke("Stretch.StretchRecord");
+        await Assert.ThrowsAsync<AbpAuthorizationException>(() => Records.ResetDataAsync(record.Id));
     }
 
     [Fact]
@@ -153,6 +156,8 @@ public sealed class StretchJobTests : IDisposable
         var record = Assert.Single((await Records.GetListAsync(new())).Items);
         Assert.Equal(("D1", Today), (record.DeviceNo, record.RecordTime));
         Assert.Empty((await service.GetListAsync(new())).Items);
+        await service.UpdateAsync(temporary.Id, input);
+        Assert.Equal(2, (await Records.GetListAsync(new())).TotalCount);
     }
 
     [Fact]

@@ -33,7 +33,6 @@ public class RecordingDistributedEventBus : IDistributedEventBus, ILocalEventHan
     }
 }
 
-// The host's modules and settings, a SQLite file in a temporary folder, services from one scope.
 public sealed class StretchTestApplication : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory().FullName;

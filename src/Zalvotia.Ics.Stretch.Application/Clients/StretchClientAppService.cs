@@ -29,9 +29,10 @@ public class StretchClientAppService :
     }
 
     /// <summary>
-    /// Create, update and delete each require their own permission; read operations set no policy
-    /// here.
+    /// Reading needs the base permission; create, update and delete each require their own.
     /// </summary>
+    protected override string? GetPolicyName { get; set; } = "Stretch.StretchClient";
+    protected override string? GetListPolicyName { get; set; } = "Stretch.StretchClient";
     protected override string? CreatePolicyName { get; set; } = "Stretch.StretchClient.Create";
     protected override string? UpdatePolicyName { get; set; } = "Stretch.StretchClient.Update";
     protected override string? DeletePolicyName { get; set; } = "Stretch.StretchClient.Delete";

@@ -12,17 +12,16 @@ namespace Zalvotia.Ics.Stretch.LocalEventHandlers;
 public class StretchTemporaryDetailLocalEventHandler(
     ILogger<StretchTemporaryDetailLocalEventHandler> logger,
     IStretchDataUploadAppService service,
-    IObjectMapper objectMapper) : ILocalEventHandler<EntityChangedEventData<StretchTemporaryDetail>>, ITransientDependency
+    IObjectMapper objectMapper) : ILocalEventHandler<EntityUpdatedEventData<StretchTemporaryDetail>>, ITransientDependency
 {
     private readonly ILogger<StretchTemporaryDetailLocalEventHandler> _logger = logger;
     private readonly IStretchDataUploadAppService _service = service;
 
     private readonly IObjectMapper ObjectMapper = objectMapper;
-    public async Task HandleEventAsync(EntityChangedEventData<StretchTemporaryDetail> eventData)
+    public async Task HandleEventAsync(EntityUpdatedEventData<StretchTemporaryDetail> eventData)
     {
         var entity = eventData.Entity;
-        // Only submitted details are copied; changes to unsubmitted ones are ignored, so each
-        // change to a submitted detail calls CreateDefaultAsync again.
+        // Only updates of submitted details are copied, and each update submits the detail once.
         if (entity.IsSubmited)
         {
             // The detail is mapped first so the record's device, bridge, time and mode come from

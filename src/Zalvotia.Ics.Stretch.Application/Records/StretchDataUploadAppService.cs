@@ -17,6 +17,11 @@ public class StretchDataUploadAppService(
     public virtual async Task CreateAsync(StretchTemporaryDetailDto input)
     {
         var temporaryDetail = await temporaryDetailRepository.GetAsync(input.Id);
+        if (temporaryDetail.IsSubmited)
+        {
+            return;
+        }
+
         temporaryDetail.IsSubmited = true;
         await temporaryDetailRepository.UpdateAsync(temporaryDetail);
     }

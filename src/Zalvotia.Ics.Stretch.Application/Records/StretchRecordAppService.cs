@@ -109,6 +109,7 @@ public class StretchRecordAppService(
     public virtual async Task<StretchRecordDto> CloseAsync(Guid id, bool isClosed, Guid? closerId,
         string closerName, DateTime closeTime, string reason, string treatmentMethod, string result)
     {
+        await CheckPolicyAsync(GetPolicyName);
         var record = await repository.GetAsync(id);
         record.IsClosed = isClosed;
         record.CloserId = closerId;
@@ -128,6 +129,7 @@ public class StretchRecordAppService(
     /// <returns>更新后的记录DTO</returns>
     public virtual async Task<StretchRecordDto> ResetDataAsync(Guid id)
     {
+        await CheckPolicyAsync(GetPolicyName);
         var record = await repository.GetAsync(id);
         record.IsQualified = true;
         var details = await detailRepository.GetAllList(id);
@@ -219,6 +221,7 @@ public class StretchRecordAppService(
     /// <param name="recordId">记录ID</param>
     public virtual async Task RefreshIsQualifiedAsync(Guid recordId)
     {
+        await CheckPolicyAsync(GetPolicyName);
         var record = await repository.GetAsync(recordId);
         var details = await detailRepository.GetAllList(record.Id);
         if (details is {Count: > 0})
@@ -257,6 +260,7 @@ public class StretchRecordAppService(
     /// <param name="id">记录ID</param>
     public virtual async Task RetransmissionAsync(Guid id)
     {
+        await CheckPolicyAsync(GetPolicyName);
         var record = await GetEntityByIdAsync(id);
         var eto = ObjectMapper.Map<StretchRecord, StretchRecordEto>(record);
         eto.TenantId = CurrentTenant.Id;
@@ -269,6 +273,7 @@ public class StretchRecordAppService(
     /// <param name="clientId">客户端ID</param>
     public virtual async Task CheckAlarmAsync(Guid clientId)
     {
+        await CheckPolicyAsync(GetPolicyName);
         var client = await clientRepository.GetAsync(clientId);
         var records = await repository.GetListAsync(x => x.ClientId == clientId);
 

@@ -6,8 +6,5 @@ namespace Zalvotia.Ics.Stretch.Clients;
 
 public interface IStretchClientRepository : IRepository<StretchClient, Guid>
 {
-    /// <summary>
-    /// Returns null when no client has that device.
-    /// </summary>
     Task<StretchClient?> GetAsync(string deviceNo);
 }

@@ -4,7 +4,6 @@ using Zalvotia.Ics.Stretch.Enums;
 
 namespace Zalvotia.Ics.Stretch.Records;
 
-// Data1 and Data2 hold the curve points as JSON text: [[x,y],...].
 public class StretchDetail : Entity<Guid>
 {
     public Guid RecordId { get; set; }

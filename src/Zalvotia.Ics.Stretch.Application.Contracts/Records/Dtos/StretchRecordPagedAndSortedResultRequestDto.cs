@@ -3,7 +3,6 @@ using Volo.Abp.Application.Dtos;
 
 namespace Zalvotia.Ics.Stretch.Records.Dtos;
 
-// IsQualified and IsClosed: 1 yes, 0 no, null all.
 public class StretchRecordPagedAndSortedResultRequestDto : PagedAndSortedResultRequestDto
 {
     public int? IsQualified { get; set; }
