@@ -84,7 +84,7 @@ public class StretchDetailLocalEventHandler
         string phoneNumbers,
         DateTime alertTime,
         string clientName,
-        string dridgeNo,
+        string bridgeNo,
         string holeLocation)
     {
         try
@@ -102,7 +102,7 @@ public class StretchDetailLocalEventHandler
             };
             // Keys are localized labels, so the two texts must differ or Add throws a
             // duplicate-key exception.
-            smsData.ExtendData.Add(L["StretchRecordBridgeNo"].Value, dridgeNo);
+            smsData.ExtendData.Add(L["StretchRecordBridgeNo"].Value, bridgeNo);
             smsData.ExtendData.Add(L["StretchDetailHoleLocation"].Value, holeLocation);
             // The SMS itself is sent by whatever handles SimpleSmsMessage on the local bus; this
             // only publishes it.
