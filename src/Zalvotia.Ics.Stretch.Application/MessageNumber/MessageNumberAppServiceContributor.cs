@@ -67,15 +67,12 @@ namespace Zalvotia.Ics.Stretch.MessageNumber
 
             // Key "Stretch" identifies this module's entry. The count is run as one query against
             // the repository.
-            var info = new MessageNumberInfo
+            return new MessageNumberInfo
             {
                 Key = "Stretch",
                 Name = L["Menu:Stretch"],
                 Count = await _repository.AsyncExecuter.CountAsync(query),
             };
-
-
-            return info;
         }
 
     }
